@@ -207,7 +207,7 @@ namespace DalvaRa
                             Utils.Common.CDSessionData cdsessionObj = Utils.Common.SessionDataSerializer.DeSerialize();
                             string UserID = cdsessionObj.UID;
 
-                            Common.RenameCloudMappedDrive.CheckDriveName(UserID);
+                            IWBConnector.Utils.Common.RenameCloudMappedDrive.CheckDriveName(UserID);
 
                             log.Info("CDLogin - CDSessionData.GetCDSessionObject().IsUserLoggedIn");
                             // The drive is opened only for a normal launch on a machine that is
@@ -215,7 +215,7 @@ namespace DalvaRa
                             if (!isRenbetixCall)
                             {
                                 log.Info("--------------------------------------------------------!isRenbetixCall -------------------------------------------------------------------------------------------");
-                                bool IsMichiganPC = Common.FindSOLLERENMichiganMachine.GetMichiganPC();
+                                bool IsMichiganPC = IWBConnector.Utils.Common.FindSOLLERENMichiganMachine.GetMichiganPC();
                                 if (!IsMichiganPC)
                                     OpenMappedDriveInExlorer();
                             }

@@ -3,7 +3,6 @@ namespace DalvaRa
     using DalvaRa.Common;
     using DalvaRa.Utils;
     using DalvaRa.Utils.Common;
-    using DalvaRa.Utils.Resources;
     using BrideNia;
     using log4net;
     using log4net.Config;
@@ -188,6 +187,24 @@ namespace DalvaRa
 
                 }
             }
+        }
+
+        /// <summary>
+        /// A second launch broadcasts WM_SHOWME instead of opening another home; this home then
+        /// comes to the front.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == NativeMethods.WM_SHOWME)
+            {
+                if (this.WindowState == FormWindowState.Minimized)
+                {
+                    this.WindowState = FormWindowState.Normal;
+                }
+                this.Show();
+                this.Activate();
+            }
+            base.WndProc(ref m);
         }
 
         #endregion EvetHandlers

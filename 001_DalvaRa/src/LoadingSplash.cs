@@ -433,7 +433,7 @@ namespace DalvaRa
         {
             log.Info("Loading Splash - DeSerializeLastUsedDrive");
 
-            BrideNia.tmp tmpofLastUsedDrive = null;
+            BrideNia.SerializedData tmpofLastUsedDrive = null;
 
             string lastusedDrive = string.Empty;
 
@@ -451,7 +451,7 @@ namespace DalvaRa
                         // With this binder, a file holding any other type throws
                         // SerializationException. The catch below turns that into an empty result.
                         bFormatter.Binder = new LastUsedDriveBinder();
-                        tmpofLastUsedDrive = (BrideNia.tmp)bFormatter.Deserialize(stream);
+                        tmpofLastUsedDrive = (BrideNia.SerializedData)bFormatter.Deserialize(stream);
                        lastusedDrive = tmpofLastUsedDrive.data;
                     }
                 }
@@ -470,9 +470,9 @@ namespace DalvaRa
             public override Type BindToType(string assemblyName, string typeName)
             {
                 // Compares the type name only; the assembly name is ignored.
-                if (typeName == typeof(BrideNia.tmp).FullName)
+                if (typeName == typeof(BrideNia.SerializedData).FullName)
                 {
-                    return typeof(BrideNia.tmp);
+                    return typeof(BrideNia.SerializedData);
                 }
 
                 throw new SerializationException("Unexpected type in last used drive file: " + typeName);

@@ -152,7 +152,7 @@ namespace BrideNia
             }
         }
 
-        private static AppSettingsSection AccessingSOLLERENConfig()
+        internal static AppSettingsSection AccessingSOLLERENConfig()
         {
             var configFileMap = new ExeConfigurationFileMap();
             // The config is looked up beside this assembly, so both executables must be installed

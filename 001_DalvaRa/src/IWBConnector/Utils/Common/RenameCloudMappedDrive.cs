@@ -1,6 +1,4 @@
 using System;
-using IWBConnector.Common;
-using IWBConnector.Utils.Startup;
 using log4net;
 using log4net.Config;
 using DalvaRa.Localization;
