@@ -844,12 +844,12 @@ namespace DalvaRa
             if (Pname.Length == 0)
             {
                 log.Info("Process started normally");
-                Process.Start(Application.StartupPath + "\\BrideNia.exe");
+                Process.Start(Path.Combine(Application.StartupPath, "BrideNia.exe"));
             }
             else if (procOwner.Contains(CurrentUser) != true && Pname.Length != 0)
             {
                 log.Info("Current User is-->" + CurrentUser + "process Owner Count is-->" + procOwner.Count + "and Pname length is:--->" + Pname.Length);
-                Process.Start(Application.StartupPath + "\\BrideNia.exe");
+                Process.Start(Path.Combine(Application.StartupPath, "BrideNia.exe"));
             }
         }
 

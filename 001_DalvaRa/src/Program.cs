@@ -59,8 +59,8 @@ namespace DalvaRa
         }
 
         /// <summary>
-        /// True while the single-instance file names a running process of this program; a file
-        /// left behind by a crash names none.
+        /// True while the single-instance file names a running process of this program's
+        /// executable; a file left behind by a crash names none.
         /// </summary>
         private static bool IsHomeOpen()
         {
@@ -73,9 +73,9 @@ namespace DalvaRa
             try
             {
                 Process process = Process.GetProcessById(processId);
-                return !process.HasExited && process.ProcessName == Process.GetCurrentProcess().ProcessName;
+                return !process.HasExited && process.MainModule.FileName == Process.GetCurrentProcess().MainModule.FileName;
             }
-            catch (ArgumentException)
+            catch (Exception)
             {
                 return false;
             }

@@ -1,9 +1,8 @@
 // Stand-in for System.Management (WMI), which Mono lacks. Supports only the query
-// Select * from Win32_Process Where Name = "X" (answered from the running processes and /proc)
+// Select * from Win32_Process Where Name = "X" (answered from the command lines in /proc)
 // and the GetOwner method; the event-watcher types exist so callers compile but never fire.
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -74,9 +73,26 @@ namespace System.Management
             string name = Regex.Replace(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value, @"\\(.)", "$1");
             if (name.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) name = name.Substring(0, name.Length - 4);
             var list = new List<ManagementObject>();
-            if (name.Length > 0)
-                foreach (Process p in Process.GetProcessesByName(name)) { list.Add(new ManagementObject(p.Id)); p.Dispose(); }
+            foreach (string dir in Directory.GetDirectories("/proc"))
+            {
+                int pid;
+                if (name.Length > 0 && int.TryParse(Path.GetFileName(dir), out pid) && string.Equals(ImageName(dir), name, StringComparison.OrdinalIgnoreCase))
+                    list.Add(new ManagementObject(pid));
+            }
             return new ManagementObjectCollection(list);
+        }
+
+        // The program a process runs: its executable, or for Mono the .exe it was given.
+        static string ImageName(string procDir)
+        {
+            try
+            {
+                string[] argv = File.ReadAllText(procDir + "/cmdline").Split('\0');
+                string image = argv.Skip(1).FirstOrDefault(a => Path.GetFileName(argv[0]).StartsWith("mono") && a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) ?? argv[0];
+                return Path.GetFileNameWithoutExtension(image.Replace('\\', '/'));
+            }
+            catch (IOException) { return null; }
+            catch (UnauthorizedAccessException) { return null; }
         }
     }
 
