@@ -141,14 +141,11 @@ namespace DalvaRa.Tests
     }
 
     /// <summary>
-    /// Answers the modal windows a person would: records each message box's text and closes it,
-    /// and fills in and confirms file dialogs with FileName.
+    /// Answers message boxes as a person would: records each one's text and closes it.
     /// </summary>
     internal sealed class ModalAnswerer : IDisposable
     {
         public readonly List<string> Messages = new List<string>();
-        public readonly List<string> Filters = new List<string>();
-        public string FileName;
         private readonly HashSet<Form> seen = new HashSet<Form>();
         private volatile bool stopped;
 
@@ -171,58 +168,14 @@ namespace DalvaRa.Tests
                 {
                     continue;
                 }
-                foreach (Form form in forms.Where(f => f.IsHandleCreated && f.Visible && seen.Add(f)))
+                foreach (Form form in forms.Where(f => f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated && f.Visible && seen.Add(f)))
                 {
-                    string type = form.GetType().Name;
-                    if (type == "MessageBoxForm")
+                    lock (Messages)
                     {
-                        lock (Messages)
-                        {
-                            Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
-                        }
-                        form.BeginInvoke((MethodInvoker)form.Close);
+                        Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
                     }
-                    else if (type == "DialogForm")
-                    {
-                        form.BeginInvoke((MethodInvoker)(() => AnswerFileDialog(form)));
-                    }
-                    else if (type == "ScheduledMaintenance")
-                    {
-                        form.BeginInvoke((MethodInvoker)form.Close);
-                    }
+                    form.BeginInvoke((MethodInvoker)form.Close);
                 }
-            }
-        }
-
-        private void AnswerFileDialog(Form form)
-        {
-            List<Control> controls = new List<Control>();
-            Queue<Control> queue = new Queue<Control>(form.Controls.Cast<Control>());
-            while (queue.Count > 0)
-            {
-                Control control = queue.Dequeue();
-                controls.Add(control);
-                foreach (Control child in control.Controls)
-                {
-                    queue.Enqueue(child);
-                }
-            }
-            ComboBox[] combos = controls.OfType<ComboBox>().ToArray();
-            Filters.AddRange(combos.First(c => c.Text.Contains("(*")).Items.Cast<object>().Select(i => i.ToString()));
-            if (FileName == null)
-            {
-                controls.OfType<Button>().First(b => b.Text == "Cancel").PerformClick();
-                return;
-            }
-            combos.First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = FileName;
-            controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
-        }
-
-        public bool Saw(string message)
-        {
-            lock (Messages)
-            {
-                return Messages.Contains(message);
             }
         }
 

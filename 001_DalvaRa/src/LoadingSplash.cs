@@ -124,11 +124,13 @@ namespace DalvaRa
             UserName = username;
             Password = password;
 
+            Parent = parent;
+
+            // The sign-in starts once the splash is on screen, because the worker closes it when
+            // done.
             worker = new BackgroundWorker();
             worker.DoWork += this.worker_DoWork;
-            worker.RunWorkerAsync();
-
-            Parent = parent;
+            Shown += (sender, e) => worker.RunWorkerAsync();
         }
 
         /// <summary>
