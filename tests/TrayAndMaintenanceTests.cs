@@ -124,6 +124,7 @@ namespace DalvaRa.Tests
                     + "<DownloadUrl>http://localhost:18765/download</DownloadUrl><Version>1.1.0</Version><Platform>win32</Platform></SoftwareUpgrade>";
                 items[4].PerformClick();
                 Assert.Equal("http://localhost:18765/download", Support.Get<string>(tray, "downloadUrl"));
+                Assert.Equal("1.1.0", UpcommingMaintenance.SoftwareUpgrade().Version);
 
                 items[6].PerformClick();
                 Assert.Equal(new[] { "Version 1.0.0" }, answers.Messages);

@@ -20,6 +20,7 @@ namespace BrideNia
         private bool isSoftwareUpgradeAvailable = false;
         private string downloadUrl = string.Empty;
         private string version = string.Empty;
+        private string platform = string.Empty;
 
         public string AppName
         {
@@ -66,6 +67,18 @@ namespace BrideNia
             set
             {
                 version = value;
+            }
+        }
+
+        public string Platform
+        {
+            get
+            {
+                return platform;
+            }
+            set
+            {
+                platform = value;
             }
         }
 

@@ -119,7 +119,7 @@ namespace BrideNia
                             softwareUpgradeMetadata.AppName = xmlDoc.DocumentElement["AppName"].InnerText.ToString();
                             softwareUpgradeMetadata.DownloadUrl = xmlDoc.DocumentElement["DownloadUrl"].InnerText.ToString();
                             softwareUpgradeMetadata.Version = xmlDoc.DocumentElement["Version"].InnerText.ToString();
-                            softwareUpgradeMetadata.Version = xmlDoc.DocumentElement["Platform"].InnerText.ToString();
+                            softwareUpgradeMetadata.Platform = xmlDoc.DocumentElement["Platform"].InnerText.ToString();
 
                         }
                     }
