@@ -23,6 +23,10 @@ namespace DalvaRa.Utils.NetworkDriveMapper.Implementation
         public int drivecount=0;
         public string WebDAVUrl = string.Empty;
         public static string Driveletter="";
+        /// <summary>
+        /// Letters this instance has found taken (1202), so a retry skips every one of them.
+        /// </summary>
+        private string takenDriveLetters = string.Empty;
         #endregion
         #region Public Methods
 
@@ -39,8 +43,9 @@ namespace DalvaRa.Utils.NetworkDriveMapper.Implementation
             try
             {
                 // Driveletter is static and holds the last letter tried, so it is shared by every
-                // instance and excludes that letter from this search.
-                result.MappedDriveLetter = FindNextAvailableDriveLetter(Driveletter); 
+                // instance and excludes that letter from this search, as do the letters this
+                // instance has found taken.
+                result.MappedDriveLetter = FindNextAvailableDriveLetter(Driveletter + takenDriveLetters); 
 
                 Driveletter = result.MappedDriveLetter;
 
@@ -61,6 +66,7 @@ namespace DalvaRa.Utils.NetworkDriveMapper.Implementation
                     if(drivecount <= 24)
                     {
                         drivecount++;
+                        takenDriveLetters += result.MappedDriveLetter;
                         // The retry's result replaces this one, so the caller sees only the last
                         // attempt.
                         result = MapWebDAVDrive(CDUserName, CDPassword);
@@ -193,7 +199,10 @@ namespace DalvaRa.Utils.NetworkDriveMapper.Implementation
 
                 if (!String.IsNullOrEmpty(driveletter))
                 {
-                    driveLetters.Remove(driveletter.ToLowerInvariant());
+                    foreach (char triedLetter in driveletter)
+                    {
+                        driveLetters.Remove(triedLetter.ToString().ToLowerInvariant());
+                    }
                 }
                 if (driveLetters.Count > 0)
                 {
