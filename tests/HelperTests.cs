@@ -68,6 +68,8 @@ namespace DalvaRa.Tests
         public void Drive_mapper_maps_to_the_highest_free_letter_and_unmaps_it()
         {
             Support.ClearStores();
+            // As in a new process, no letter was tried before.
+            NetworkDriveMapper.Driveletter = string.Empty;
             NetworkDriveMapper mapper = new NetworkDriveMapper();
             MapDriveResult first = mapper.MapWebDAVDrive("demo", "demo-pass", "http://localhost:18765/app1/site");
             MapDriveResult second = new NetworkDriveMapper().MapWebDAVDrive("demo", "demo-pass", "http://localhost:18765/app1/site");

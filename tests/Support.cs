@@ -159,6 +159,11 @@ namespace DalvaRa.Tests
             while (!stopped)
             {
                 Thread.Sleep(200);
+                // A stopped answerer leaves the next test's message boxes alone.
+                if (stopped)
+                {
+                    break;
+                }
                 Form[] forms;
                 try
                 {
