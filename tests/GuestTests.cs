@@ -19,14 +19,24 @@ namespace DalvaRa.Tests
         {
             string code = new IWBCommunicator().GetSecurityAccessCode("demo", "demo-pass").SecurityAccessCode;
             Support.UseSession(Support.LoggedIn(code, "z"));
-            using (CDGuestSetup guest = new CDGuestSetup())
+            // As under a debugger: the screen may be touched only from the thread that made it.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
             {
-                guest.Show();
-                Assert.True(Support.WaitFor(() => Text(guest, "TxtMobileGuestPassword") != string.Empty));
-                Assert.Equal("http://localhost:18765/guest", Text(guest, "LnkLblURL"));
-                Assert.StartsWith("guest-", Text(guest, "TxtGuestUserName"));
-                Assert.Equal(Text(guest, "TxtGuestUserName"), Text(guest, "TxtMobileGuestUsername"));
-                Assert.Equal(Text(guest, "TxtGuestPassword"), Text(guest, "TxtMobileGuestPassword"));
+                using (CDGuestSetup guest = new CDGuestSetup())
+                {
+                    guest.Show();
+                    Assert.True(Support.WaitFor(() => Text(guest, "TxtMobileGuestPassword") != string.Empty));
+                    Assert.Equal("http://localhost:18765/guest", Text(guest, "LnkLblURL"));
+                    Assert.StartsWith("guest-", Text(guest, "TxtGuestUserName"));
+                    Assert.Equal(Text(guest, "TxtGuestUserName"), Text(guest, "TxtMobileGuestUsername"));
+                    Assert.Equal(Text(guest, "TxtGuestPassword"), Text(guest, "TxtMobileGuestPassword"));
+                    Assert.True(Support.WaitFor(() => Text(guest, "LblGuestSetupInfo") == Texts.GuestAccntSetupSucess));
+                }
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
             }
         }
 
@@ -43,6 +53,20 @@ namespace DalvaRa.Tests
                 // Mono may skip a message box on a pool thread that closed another thread's
                 // dialog before, so the answer is checked whenever it showed.
                 Assert.All(answers.Messages, message => Assert.Equal("The access code is not valid.", message));
+            }
+        }
+
+        [Fact]
+        public void Guest_setup_without_a_sign_in_says_so_and_closes_without_claiming_success()
+        {
+            Support.UseSession(null);
+            using (ModalAnswerer answers = new ModalAnswerer())
+            using (CDGuestSetup guest = new CDGuestSetup())
+            {
+                guest.Show();
+                Assert.True(Support.WaitFor(() => guest.IsDisposed));
+                Assert.NotEqual(Texts.GuestAccntSetupSucess, Text(guest, "LblGuestSetupInfo"));
+                Assert.All(answers.Messages, message => Assert.Equal(Texts.GuestSetupNeedsLogin, message));
             }
         }
 

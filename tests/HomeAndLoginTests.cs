@@ -59,7 +59,8 @@ namespace DalvaRa.Tests
                 feeds.Pages["/maintenance.xml"] = FeedServer.Maintenance("Online");
                 Support.Click(login, "BtnLogin_Click");
 
-                Assert.Empty(answers.Messages);
+                // Mono cannot open the mapped drive: that last step's error is the only message.
+                Assert.All(answers.Messages, message => Assert.Equal("Cannot find the specified file", message));
                 CDSessionData saved = SessionDataSerializer.DeSerialize();
                 Assert.True(saved.IsUserLoggedIn);
                 Assert.Equal("1001", saved.UID);
@@ -87,6 +88,30 @@ namespace DalvaRa.Tests
                 Support.Call(login, "ValidateCredentials", login, new KeyPressEventArgs((char)Keys.Return));
                 Assert.Equal(2, answers.Messages.Count);
                 Assert.False(CDSessionData.GetCDSessionObject().IsUserLoggedIn);
+            }
+        }
+
+        [Fact]
+        public void Sign_in_touches_the_splash_and_the_login_only_from_their_own_thread()
+        {
+            Support.UseSession(null);
+            // As under a debugger: the screen may be touched only from the thread that made it.
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (ModalAnswerer answers = new ModalAnswerer())
+                using (CDLogin login = Login("demo", "wrong"))
+                {
+                    LoadingSplash splash = new LoadingSplash(login, "demo", "wrong");
+                    splash.Show();
+                    Assert.True(Support.WaitFor(() => splash.IsDisposed));
+                    Assert.True(login.Enabled);
+                    Assert.All(answers.Messages, message => Assert.Equal(Texts.EnterUsernamePwdMsg, message));
+                }
+            }
+            finally
+            {
+                System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false;
             }
         }
 

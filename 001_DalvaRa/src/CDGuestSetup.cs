@@ -90,18 +90,33 @@ namespace DalvaRa
             backgroundWorkerGuest = new BackgroundWorker();
             backgroundWorkerGuest.DoWork += new DoWorkEventHandler(backgroundWorkerGuest_DoWork);
             backgroundWorkerGuest.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorkerGuest_RunWorkerCompleted);
-            backgroundWorkerGuest.RunWorkerAsync();
+            // The worker starts once the screen is shown, so the screen it reaches through Invoke
+            // is ready for it.
+            Shown += (shownSender, shownArgs) => backgroundWorkerGuest.RunWorkerAsync();
             log.Info("Progressbar got initiated!");
 
             //Notify the subscribers so that the previous screen gets closed
             h?.Invoke();
         }
         /// <summary>
-        /// Runs after DoWork ends, whether or not an account was created, and swaps the progress
-        /// panel for the results.
+        /// Runs after DoWork ends. When an account was created it swaps the progress panel for the
+        /// results; otherwise it says why and closes the screen, unless DoWork already closed it.
         /// </summary>
         private void backgroundWorkerGuest_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (IsDisposed || !Visible)
+            {
+                return;
+            }
+            if (e.Error != null || string.IsNullOrEmpty(guestUserName))
+            {
+                Cursor.Current = Cursors.Default;
+                MessageBox.Show(e.Error != null ? e.Error.Message : Localization.IWBConnector.GuestSetupNeedsLogin,
+                    Localization.IWBConnector.TitleGuestSetupError,
+                    MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                Close();
+                return;
+            }
             Text = Localization.IWBConnector.GuestSetupTitle;
             GusetAccProvisioned.Visible = true;
             LblGuestSetupInfo.Visible = true;
@@ -111,15 +126,20 @@ namespace DalvaRa
             Cursor.Current = Cursors.Default;
         }
 
+        /// <summary>
+        /// Runs on a worker thread, so every change to the screen goes through Invoke.
+        /// </summary>
         private void backgroundWorkerGuest_DoWork(object sender, DoWorkEventArgs e)
         {
-
-            Cursor.Current = Cursors.WaitCursor;
-            Text = Localization.IWBConnector.GuestSetupTitle;
-            GusetAccProvisioned.Visible = false;
-            LblGuestSetupInfo.Visible = false;
-            GuestAccountTabctrl.Visible = false;
-            GuestProgressbarPanel.Visible = true;
+            Invoke((MethodInvoker)delegate
+            {
+                Cursor.Current = Cursors.WaitCursor;
+                Text = Localization.IWBConnector.GuestSetupTitle;
+                GusetAccProvisioned.Visible = false;
+                LblGuestSetupInfo.Visible = false;
+                GuestAccountTabctrl.Visible = false;
+                GuestProgressbarPanel.Visible = true;
+            });
             Utils.Common.CDSessionData sessionObj = Utils.Common.CDSessionData.GetCDSessionObject();
             // Without a logged-in session and an access code, no account is requested and the
             // credential fields stay empty.
@@ -136,21 +156,27 @@ namespace DalvaRa
                     guestUserName = guestResult.GuestUserID;
                     guestPassword = guestResult.GuestUserPwd;
                     guestAccessURL = ConfigurationManager.AppSettings["GuestAccessURL"];
-                    LnkLblURL.Text = guestAccessURL;
-                    TxtGuestUserName.Text = guestUserName;
-                    TxtGuestPassword.Text = guestPassword;
-                    TxtMobileGuestUsername.Text = guestUserName;
-                    TxtMobileGuestPassword.Text = guestPassword;
+                    Invoke((MethodInvoker)delegate
+                    {
+                        LnkLblURL.Text = guestAccessURL;
+                        TxtGuestUserName.Text = guestUserName;
+                        TxtGuestPassword.Text = guestPassword;
+                        TxtMobileGuestUsername.Text = guestUserName;
+                        TxtMobileGuestPassword.Text = guestPassword;
+                    });
                     log.Info("GuestAccess screen Loaded Successfully!");
                 }
                 else
                 {
-                    MessageBox.Show(guestResult.ExceptionDetails,
-                        Localization.IWBConnector.TitleGuestSetupError,
-                        MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    log.Info("Error accessing Guest Setup credentials : " + guestResult.ExceptionDetails);
-                    timer.Stop();
-                    Close();
+                    Invoke((MethodInvoker)delegate
+                    {
+                        MessageBox.Show(guestResult.ExceptionDetails,
+                            Localization.IWBConnector.TitleGuestSetupError,
+                            MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        log.Info("Error accessing Guest Setup credentials : " + guestResult.ExceptionDetails);
+                        timer.Stop();
+                        Close();
+                    });
                 }
             }
         }
@@ -220,13 +246,19 @@ namespace DalvaRa
             catch (AmazonSimpleEmailServiceException AmazonSimpleEmailex)
             {
                 log.Error("Sending Email Amazon.SimpleEmail.AmazonSimpleEmailServiceException:" + AmazonSimpleEmailex.Message);
-                // If the fallback also fails, it has already logged the error. No message box is
-                // shown, and the status label keeps the sending text.
+                // If the fallback also fails, it has already logged the error, and the user gets
+                // the same message as for any other failed send.
                 if (SendAWSEmailREST(emailAddress))
                 {
                     LblSendEmailStatus.Text = Localization.IWBConnector.GSPSuccessfulEmailDeliveryMsg;
                     log.Info("Email sent successfully to " + emailAddress.Trim());
                     TxtGuestEmail.Text = string.Empty;
+                }
+                else
+                {
+                    MessageBox.Show(Localization.IWBConnector.ErrorSendingEMail,
+                        Localization.IWBConnector.TitleEmailNotValid,
+                        MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             catch (Amazon.Runtime.AmazonServiceException AmazonRuntimeex)
@@ -247,13 +279,14 @@ namespace DalvaRa
         }
 
         /// <summary>
-        /// Replaces amzClient on each call. Credentials are looked up per ServerName, and the
-        /// endpoint is fixed to the same region as the direct request.
+        /// Disposes and replaces amzClient on each call. Credentials are looked up per ServerName,
+        /// and the endpoint is fixed to the same region as the direct request.
         /// </summary>
         private void CreateAmazonClientInstance()
         {
             AmazonSimpleEmailServiceConfig amzconfig = new AmazonSimpleEmailServiceConfig();
             amzconfig.ServiceURL = "https://email.us-east-1.amazonaws.com";
+            amzClient?.Dispose();
             amzClient = new AmazonSimpleEmailServiceClient(
                                             Common.StaticData.GetAmazonAccessID(ServerName),
                                             Common.StaticData.GetAmazonAccessSecurityCode(ServerName),                                          
@@ -391,19 +424,15 @@ namespace DalvaRa
 
                 StringBuilder sbParameters = new StringBuilder();
                 sbParameters.Append("Action=SendEmail");
-                sbParameters.Append("&Source=" + targetFromAddress);
+                sbParameters.Append("&Source=" + EncodeParameter(targetFromAddress));
                 // One recipient only, as the first member of the ToAddresses list.
-                sbParameters.Append("&Destination.ToAddresses.member.1=" + toAddress);
-                sbParameters.Append("&Message.Subject.Data=" + subject);
-                sbParameters.Append("&Message.Body.Text.Data=" + GetRawMailBody());
+                sbParameters.Append("&Destination.ToAddresses.member.1=" + EncodeParameter(toAddress));
+                sbParameters.Append("&Message.Subject.Data=" + EncodeParameter(subject));
+                sbParameters.Append("&Message.Body.Text.Data=" + EncodeParameter(GetRawMailBody()));
                 HttpWebRequest webrequest = (HttpWebRequest)WebRequest.Create(endpoint);
-                string encodedMessage = HttpUtility.UrlEncode(sbParameters.ToString(), System.Text.Encoding.UTF8);
-                // HttpUtility.UrlEncode leaves ' ( ) * ! unescaped, writes spaces as + and uses
-                // lowercase hex. This chain converts that output to the stricter percent form,
-                // then turns = and & back into pair separators. Example: "a=b c&d" encodes to
-                // "a%3db+c%26d" and leaves here as "a=b%20c&d". The whole string is encoded at
-                // once, so an = or & inside the subject or body also comes back as a separator.
-                encodedMessage = encodedMessage.Replace("'", "%27").Replace("(", "%28").Replace(")", "%29").Replace("*", "%2A").Replace("!", "%21").Replace("%7e", "~").Replace("+", "%20").Replace("%3d", "=").Replace("%26", "&");
+                // Each value was encoded on its own, so an = or & inside the subject or body stays
+                // part of its value.
+                string encodedMessage = sbParameters.ToString();
                 byte[] bytes_to_be_sent = System.Text.Encoding.UTF8.GetBytes(encodedMessage);
                 webrequest.Method = "POST";
                 webrequest.Host = "email.us-east-1.amazonaws.com";
@@ -436,6 +465,16 @@ namespace DalvaRa
         }
 
         /// <summary>
+        /// Percent-encodes one request value. HttpUtility.UrlEncode leaves ' ( ) * ! unescaped,
+        /// writes spaces as + and uses lowercase hex; this chain converts that output to the
+        /// stricter percent form. Example: "a=b c&d" leaves here as "a%3db%20c%26d".
+        /// </summary>
+        private static string EncodeParameter(string value)
+        {
+            return HttpUtility.UrlEncode(value, System.Text.Encoding.UTF8).Replace("'", "%27").Replace("(", "%28").Replace(")", "%29").Replace("*", "%2A").Replace("!", "%21").Replace("%7e", "~").Replace("+", "%20");
+        }
+
+        /// <summary>
         /// Body for the direct request. "\n\n" plus the line terminator leaves two blank lines per
         /// separator. Unlike GetMailBody, the URL follows its label with no space.
         /// </summary>
@@ -457,6 +496,11 @@ namespace DalvaRa
         private void LnkLblURL_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             log.Info("Requesting to Guest URL!");
+            // Without a created account there is no address to open.
+            if (string.IsNullOrEmpty(guestAccessURL))
+            {
+                return;
+            }
             LnkLblURL.LinkVisited = true;
             System.Diagnostics.Process.Start(guestAccessURL);
         }

@@ -235,6 +235,13 @@ namespace DalvaRa
             catch (Exception ex)
             {
                 log.Error("Login Exception:" + ex.Message);
+                // The user is told of any failure. One after the sign-in, such as opening the
+                // drive, leaves the session logged in, so the form closes as a finished login does.
+                MessageBox.Show(ex.Message, Localization.IWBConnector.ErroMappingDriveMsgTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (Utils.Common.CDSessionData.GetCDSessionObject().IsUserLoggedIn)
+                {
+                    Close();
+                }
             }
         }
 

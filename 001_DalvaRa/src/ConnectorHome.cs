@@ -272,7 +272,7 @@ namespace DalvaRa
         {
             try
             {
-              if(OperationType != null)
+              if(!string.IsNullOrEmpty(OperationType))
                 {
 
                     // Closing maintenance with "Schedule_Maintenance_Close" ends the process. Any
@@ -341,6 +341,9 @@ namespace DalvaRa
                     Maintenance.EvenHandlerCloseScreen += new ScheduledMaintenance.ClosePreviousScreendelegate(cdScheduledMaintenance_EvenHandlerCloseScreen);
 
                     Maintenance.ShowDialog();
+                    // Reached only when closing the maintenance screen did not end the program.
+                    this.BtnLogin.Enabled = true;
+                    this.Cursor = Cursors.Default;
                 }
                 else
                 {
@@ -559,6 +562,7 @@ namespace DalvaRa
                 {
 
                     Format = Convert.ToString(Saveregkey.GetValue("Extension"));
+                    Saveregkey.Close();
                 }
 
                 // A missing key or an empty Extension value means ".sws".
@@ -609,10 +613,10 @@ namespace DalvaRa
                             // Offers the cache file's own name as the default save name.
                             saveFileDialog.FileName = Path.GetFileName(PensoftCachePath);
                             //Create form to ensure TopMost property
-                            dialogResult = saveFileDialog
-                                    .ShowDialog(
-                                    new Form() { TopMost = true, ShowIcon = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterScreen }
-                                    );
+                            using (Form owner = new Form() { TopMost = true, ShowIcon = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterScreen })
+                            {
+                                dialogResult = saveFileDialog.ShowDialog(owner);
+                            }
 
                             if (dialogResult == DialogResult.OK)
                             {
@@ -633,10 +637,11 @@ namespace DalvaRa
                                 // Cancelling ends the whole process with exit code 1.
                                 Environment.Exit(1);
                             }
+                            saveFileDialog.Dispose();
+                            // Reached only after a successful copy, because cancelling the
+                            // dialog has already ended the process.
+                            File.Delete(PensoftCachePath);
                         }
-                        // Reached only after a successful copy or with no cache path, because
-                        // cancelling the dialog has already ended the process.
-                        File.Delete(PensoftCachePath);
                     }
                     else
                     {
@@ -752,10 +757,10 @@ namespace DalvaRa
                                 break;
                         }
                         //Create form to ensure TopMost property
-                        dialogResult = openFileDialog
-                                .ShowDialog(
-                                new Form() { TopMost = true, ShowIcon = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterScreen }
-                                );
+                        using (Form owner = new Form() { TopMost = true, ShowIcon = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterScreen })
+                        {
+                            dialogResult = openFileDialog.ShowDialog(owner);
+                        }
 
                         if (dialogResult == DialogResult.OK)
                         {
@@ -798,15 +803,19 @@ namespace DalvaRa
                         {
                             Environment.Exit(1);
                         }
+                        openFileDialog.Dispose();
                     }
                     else
                         CheckForOpenWinElseLoginWin(true);
                 }
+                Openregkey?.Close();
             }
             catch (Exception ex)
             {
-                // Open failures are only logged, while save failures also end the process.
+                // As in the save flow, a failure ends the process with exit code 1, so the caller
+                // does not wait for a file path that never comes.
                 log.Error("ShowOpenFileDialog Exception: " + ex.Message);
+                Environment.Exit(1);
             }
         }
 
@@ -829,7 +838,10 @@ namespace DalvaRa
                 string[] argList = new string[] { string.Empty, string.Empty };
                 obj.InvokeMethod("GetOwner", argList);
                 strlst.Add(argList[1] + "\\" + argList[0]);
+                obj.Dispose();
             }
+            processList.Dispose();
+            searcher.Dispose();
             return strlst;
         }
 

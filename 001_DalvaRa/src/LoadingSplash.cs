@@ -142,9 +142,7 @@ namespace DalvaRa
         {
             try
             {
-                // If AboutVersion is missing, ToString throws here. The catch below only logs it,
-                // so the suffix keeps its default "app1#site".
-                log.Info("Inside LoadingSplash: InitRegWebDAVSubKey() ==> CPOM Version No : " + System.Configuration.ConfigurationManager.AppSettings["AboutVersion"].ToString());
+                log.Info("Inside LoadingSplash: InitRegWebDAVSubKey() ==> CPOM Version No : " + System.Configuration.ConfigurationManager.AppSettings["AboutVersion"]);
                 string cloudDeskDavWWWRootUrl = ConfigurationManager.AppSettings["CloudDeskWebDAVUrl"];
 
                 if (!String.IsNullOrEmpty(cloudDeskDavWWWRootUrl))
@@ -170,15 +168,19 @@ namespace DalvaRa
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread, not the UI thread.
+        /// Runs on a thread-pool thread, not the UI thread, so the sign-in reaches this splash and
+        /// its parent only through Invoke.
         /// </summary>
         private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
             log.Info("Loading Splash - worker_DoWork");
             ConnectingCloudServer();
-            this.Close();
+            Invoke((MethodInvoker)delegate
+            {
+                this.Close();
 
-            Parent.Enabled = true;
+                Parent.Enabled = true;
+            });
         }
       
         /// <summary>
@@ -196,7 +198,7 @@ namespace DalvaRa
 
             if (sessionData != null)
             {
-                Parent.Enabled = false;
+                Invoke((MethodInvoker)delegate { Parent.Enabled = false; });
 
                 try
                 {   
@@ -215,13 +217,13 @@ namespace DalvaRa
                             string.Compare(result.ExceptionDetails, "Fail", true) == 0 ||
                             string.Compare(result.ExceptionDetails, "ErrorMessage", true) == 0)
                         {
-                            CustomtMessageBox.Show(Localization.IWBConnector.EnterUsernamePwdMsg, Localization.IWBConnector.ErroMappingDriveMsgTitle,
-                                                System.Windows.Forms.MessageBoxButtons.OK);
+                            Invoke((MethodInvoker)(() => CustomtMessageBox.Show(Localization.IWBConnector.EnterUsernamePwdMsg, Localization.IWBConnector.ErroMappingDriveMsgTitle,
+                                                System.Windows.Forms.MessageBoxButtons.OK)));
                         }
                         else
                         {
-                            CustomtMessageBox.Show(result.ExceptionDetails, Localization.IWBConnector.ErroMappingDriveMsgTitle,
-                                                System.Windows.Forms.MessageBoxButtons.OK);
+                            Invoke((MethodInvoker)(() => CustomtMessageBox.Show(result.ExceptionDetails, Localization.IWBConnector.ErroMappingDriveMsgTitle,
+                                                System.Windows.Forms.MessageBoxButtons.OK)));
                         }
                     }
                     else
@@ -333,11 +335,11 @@ namespace DalvaRa
 
                                 errorMessage = string.IsNullOrEmpty(errorMessage) ? Localization.IWBConnector.msgUserNotAuth : errorMessage;
 
-                                CustomtMessageBox.Show(errorMessage, Localization.IWBConnector.ErroMappingDriveMsgTitle,
-                                                                    System.Windows.Forms.MessageBoxButtons.OK);
+                                Invoke((MethodInvoker)(() => CustomtMessageBox.Show(errorMessage, Localization.IWBConnector.ErroMappingDriveMsgTitle,
+                                                                    System.Windows.Forms.MessageBoxButtons.OK)));
                                 // KillCurrentInstace can end this process too, so nothing should
                                 // be placed after it.
-                                Close();
+                                Invoke((MethodInvoker)Close);
                                 KillCurrentInstace();
                             }
                         }
@@ -349,8 +351,8 @@ namespace DalvaRa
                             WriteToStandardOutput("ERROR");
 
                             log.Error("Error" + Localization.IWBConnector.ErroMappingDriveMsg);
-                            CustomtMessageBox.Show(Localization.IWBConnector.ErroMappingDriveMsg, Localization.IWBConnector.ErroMappingDriveMsgTitle,
-                                                    System.Windows.Forms.MessageBoxButtons.OK);
+                            Invoke((MethodInvoker)(() => CustomtMessageBox.Show(Localization.IWBConnector.ErroMappingDriveMsg, Localization.IWBConnector.ErroMappingDriveMsgTitle,
+                                                    System.Windows.Forms.MessageBoxButtons.OK)));
                         }
                     }
                 }
@@ -365,9 +367,9 @@ namespace DalvaRa
                     // An exception with an empty message falls back to the not-authorised text.
                     error = string.IsNullOrEmpty(e.Message) ? Localization.IWBConnector.msgUserNotAuth : e.Message;
 
-                    CustomtMessageBox.Show(error, Localization.IWBConnector.ErroMappingDriveMsgTitle,
-                                                System.Windows.Forms.MessageBoxButtons.OK);
-                    Close();
+                    Invoke((MethodInvoker)(() => CustomtMessageBox.Show(error, Localization.IWBConnector.ErroMappingDriveMsgTitle,
+                                                System.Windows.Forms.MessageBoxButtons.OK)));
+                    Invoke((MethodInvoker)Close);
                     KillCurrentInstace();
                 }
             }
@@ -377,8 +379,8 @@ namespace DalvaRa
 
         /// <summary>
         /// Deletes the single-instance marker first, since once this process is killed it can no
-        /// longer remove it. Then it kills every process named DalvaRa, which includes the
-        /// current one.
+        /// longer remove it. Then it kills every process named DalvaRa, the current one last so
+        /// that it lives to kill the others.
         /// </summary>
         private static void KillCurrentInstace()
         {
@@ -390,14 +392,21 @@ namespace DalvaRa
 
             // Matches the process name without the ".exe" extension.
             Process[] processList = Process.GetProcessesByName("DalvaRa");
+            Process currentProcess = null;
             foreach (Process process in processList)
             {
 
                 if (process != null)
                 {
+                    if (process.Id == Process.GetCurrentProcess().Id)
+                    {
+                        currentProcess = process;
+                        continue;
+                    }
                     process.Kill();
                 }
             }
+            currentProcess?.Kill();
         }
 
         private static void trayIcon_BalloonTipClickedforUpgrade(object sender, EventArgs e)
@@ -423,8 +432,11 @@ namespace DalvaRa
         private void HideProgressControls()
         {
             log.Info("Loading Splash - HideProgressControls");
-            LoginProgress.Visible = false;
-            lblLoginStatus.Visible = false;
+            Invoke((MethodInvoker)delegate
+            {
+                LoginProgress.Visible = false;
+                lblLoginStatus.Visible = false;
+            });
         }
 
         /// <summary>
@@ -533,17 +545,17 @@ namespace DalvaRa
                 //open all webdav regsitry entries (prepopulated with url)
                 string host =string.Empty;
 
-                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Subkey);
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Subkey).Close();
                 
                 // Example: a URL host of "files.example.com" creates
                 // "##files.example.com@SSL#app1#site" and
                 // "##files.example.com@SSL#DavWWWRoot#app1#site". A malformed URL throws
                 // UriFormatException, which reaches the catch in ConnectingCloudServer.
                 host = new Uri(CloudDeskWebDAVUrl).DnsSafeHost;
-                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Subkey+ "\\##"+host+"@SSL#app1#site");
-                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Subkey+"\\##"+host+"@SSL#DavWWWRoot#app1#site");
-                // CreateSubKey's return value is discarded, so the key is reopened here to get a
-                // writable handle.
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Subkey+ "\\##"+host+"@SSL#app1#site").Close();
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Subkey+"\\##"+host+"@SSL#DavWWWRoot#app1#site").Close();
+                // The keys CreateSubKey returns are closed, so the base key is reopened here to get
+                // a writable handle.
                 baseKeyObj = Microsoft.Win32.Registry.CurrentUser;
                 baseKeyObj = baseKeyObj.OpenSubKey(Subkey, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
 
@@ -629,13 +641,13 @@ namespace DalvaRa
 
                 // subkeyFound holds the last match from the loop. Example:
                 // "##host@SSL#DavWWWRoot#app1#site" becomes "##host@SSL#app1#site".
-                baseKeyObj.CreateSubKey(wdurl_for_OpenSaveAsDialogs, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
+                baseKeyObj.CreateSubKey(wdurl_for_OpenSaveAsDialogs, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
 
                 Microsoft.Win32.Registry.SetValue(BasekeyOriginal + "\\" + wdurl_for_OpenSaveAsDialogs, "_LabelFromDesktopINI", NetworkDriveLabel, Microsoft.Win32.RegistryValueKind.String);
                 Microsoft.Win32.Registry.SetValue(BasekeyOriginal + "\\" + wdurl_for_OpenSaveAsDialogs, "_LabelFromReg", NetworkDriveLabel, Microsoft.Win32.RegistryValueKind.String);
-
-                baseKeyObj.Close();
             }
+
+            baseKeyObj.Close();
         }
 
         #region Registry Stoppers
@@ -791,18 +803,18 @@ namespace DalvaRa
 
                     wdurl_for_OpenSaveAsDialogs = subkeyFound.Replace("#DavWWWRoot", "").Trim();
 
-                    baseKeyObj.CreateSubKey(wdurl_for_OpenSaveAsDialogs, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    baseKeyObj.CreateSubKey(wdurl_for_OpenSaveAsDialogs, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
 
                     Microsoft.Win32.Registry.SetValue(BasekeyOriginal + "\\" + wdurl_for_OpenSaveAsDialogs, "_LabelFromDesktopINI", NetworkDriveLabel, Microsoft.Win32.RegistryValueKind.String);
                     Microsoft.Win32.Registry.SetValue(BasekeyOriginal + "\\" + wdurl_for_OpenSaveAsDialogs, "_LabelFromReg", NetworkDriveLabel, Microsoft.Win32.RegistryValueKind.String);
-
-                    //refresh registry
-                    baseKeyObj.Close();
 
                     // Set on any match even when both labels were already correct, so the watcher
                     // stops after the first event that finds the user's key.
                     isRenamed = true;
                 }
+
+                //refresh registry
+                baseKeyObj.Close();
             }
             catch (Exception e)
             {

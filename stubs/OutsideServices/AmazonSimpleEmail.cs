@@ -41,7 +41,7 @@ namespace Amazon.SimpleEmail
         public string ServiceURL { get; set; }
     }
 
-    public class AmazonSimpleEmailServiceClient
+    public class AmazonSimpleEmailServiceClient : IDisposable
     {
         static readonly string Outbox = Path.Combine(Path.GetTempPath(), "stub-ses-outbox");
         static readonly string VerifiedFile = Path.Combine(Path.GetTempPath(), "stub-ses-verified.txt");
@@ -57,6 +57,9 @@ namespace Amazon.SimpleEmail
 
         public string AccessKeyId { get; private set; }
         public AmazonSimpleEmailServiceConfig Config { get; private set; }
+
+        // Holds no connection, so there is nothing to release.
+        public void Dispose() { }
 
         public SendEmailResponse SendEmail(SendEmailRequest request)
         {

@@ -14,7 +14,11 @@ namespace System.Management
         public ManagementException(string message) : base(message) { }
     }
 
-    public class ManagementBaseObject { }
+    // Nothing here holds a WMI connection, so Dispose has nothing to release.
+    public class ManagementBaseObject : IDisposable
+    {
+        public void Dispose() { }
+    }
 
     public class ManagementObject : ManagementBaseObject
     {
@@ -48,16 +52,17 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementObject>
+    public class ManagementObjectCollection : IEnumerable<ManagementObject>, IDisposable
     {
         readonly List<ManagementObject> items;
         internal ManagementObjectCollection(List<ManagementObject> list) { items = list; }
         public int Count { get { return items.Count; } }
         public IEnumerator<ManagementObject> GetEnumerator() { return items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
+        public void Dispose() { }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         static readonly Regex ProcessQuery = new Regex(
             @"^\s*select\s+\*\s+from\s+win32_process\s+where\s+name\s*=\s*(?:""((?:\\.|[^""\\])*)""|'((?:\\.|[^'\\])*)')\s*$",
@@ -65,6 +70,8 @@ namespace System.Management
         readonly string query;
 
         public ManagementObjectSearcher(string queryString) { query = queryString ?? ""; }
+
+        public void Dispose() { }
 
         public ManagementObjectCollection Get()
         {

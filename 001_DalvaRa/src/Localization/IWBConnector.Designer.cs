@@ -119,6 +119,12 @@ namespace DalvaRa.Localization {
             }
         }
         
+        public static string GuestSetupNeedsLogin {
+            get {
+                return ResourceManager.GetString("GuestSetupNeedsLogin", resourceCulture);
+            }
+        }
+        
         public static string GuestSetupTitle {
             get {
                 return ResourceManager.GetString("GuestSetupTitle", resourceCulture);

@@ -73,10 +73,11 @@ namespace IWBConnector.Utils.Common
 
         /// <summary>
         /// Every failure, including a missing SubKey that leaves keyUser null, is logged and
-        /// swallowed; userIdString is not read.
+        /// swallowed; userIdString is not read. keyUser is closed on every path.
         /// </summary>
         public static void CheckDriveName(string userIdString)
         {
+            RegistryKey keyUser=null;
             try
             {
                 log.Info("--------------------------------------------------------INSIDE ReanameCloudMappedDrive - -------------------------------------------------------------------------------------------");
@@ -84,7 +85,6 @@ namespace IWBConnector.Utils.Common
 
                 int count = 0;
                 string basekey = string.Empty;
-                RegistryKey keyUser=null;
                 var userID = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
                 string subkey1 = string.Empty;
                 log.Info("In ReanameCloudMappedDrive : CheckDriveName()::user:" + userID);
@@ -150,18 +150,23 @@ namespace IWBConnector.Utils.Common
                     // "#DavWWWRoot", so a copy of the label goes there as well.
                     string subkeyintended = subkey1.Replace("#DavWWWRoot", "").Trim();
                     // CreateSubKey opens the key if it already exists, so repeat runs do not fail.
-                    keyUser.CreateSubKey(subkeyintended, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    keyUser.CreateSubKey(subkeyintended, RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
 
                     Registry.SetValue(BasekeyOriginal + @"\" + subkeyintended, "_LabelFromDesktopINI", NetworkDriveLabel, RegistryValueKind.String);
                     Registry.SetValue(BasekeyOriginal + @"\" + subkeyintended, "_LabelFromReg", NetworkDriveLabel, RegistryValueKind.String);
-                    // keyUser is closed only on this path; when nothing matched it is left open.
-                    keyUser.Close();
                 }
 
             }
             catch (Exception ex)
             {
                 log.Info("Exception in ReanameCloudMappedDrive............." + ex.Message);
+            }
+            finally
+            {
+                if (keyUser != null)
+                {
+                    keyUser.Close();
+                }
             }
         }
     }
