@@ -392,13 +392,14 @@ namespace DalvaRa
 
             // Matches the process name without the ".exe" extension.
             Process[] processList = Process.GetProcessesByName("DalvaRa");
+            int currentProcessId = Process.GetCurrentProcess().Id;
             Process currentProcess = null;
             foreach (Process process in processList)
             {
 
                 if (process != null)
                 {
-                    if (process.Id == Process.GetCurrentProcess().Id)
+                    if (process.Id == currentProcessId)
                     {
                         currentProcess = process;
                         continue;
